@@ -1,0 +1,10 @@
+namespace SamuraiBeatdown
+{
+    public interface InitableSceneOrScreen
+    {
+        void InitScene ();
+
+        void DeinitScene ();
+    }
+
+}
