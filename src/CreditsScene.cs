@@ -1,7 +1,6 @@
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
-using Constants;
 
 using Sce.PlayStation.HighLevel.UI;
 

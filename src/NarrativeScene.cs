@@ -4,7 +4,6 @@ using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Imaging;
 
 using Sce.PlayStation.HighLevel.UI;
-using Constants;
 
 namespace SamuraiBeatdown
 {

@@ -109,7 +109,7 @@ namespace SamuraiBeatdown
                 SpriteList spr = new SpriteList(GameScreen.Instance.GetBackgroundTexture(filenames[filename]));
                 AddChild(spr);
                 
-                TextureCoordList texCoordList = GameScreen.Instance.GetBackgroundTextureCoords(filename);
+                TextureCoordsDictionary texCoordList = GameScreen.Instance.GetBackgroundTextureCoords(filename);
 
                 foreach (KeyValuePair<string, TextureCoords> kvp in texCoordList.GetAll())
                 {

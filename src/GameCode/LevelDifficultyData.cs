@@ -18,10 +18,10 @@ namespace SamuraiBeatdown
         public int LongestCombo { get; private set; }
         
         private int[] HitCounters;
-        public int NumberPerfects {get {return HitCounters[(int)PlayerAttackSuccessLevel.Perfect];}}
-        public int NumberGoods { get { return HitCounters[(int)PlayerAttackSuccessLevel.Good]; }}
-        public int NumberPoors { get { return HitCounters[(int)PlayerAttackSuccessLevel.Poor]; } }
-        public int NumberMisses { get { return HitCounters[(int)PlayerAttackSuccessLevel.Miss]; } }
+        public int NumberPerfects {get {return HitCounters[(int)PlayerAttackSuccessLevel.PERFECT];}}
+        public int NumberGoods { get { return HitCounters[(int)PlayerAttackSuccessLevel.GOOD]; }}
+        public int NumberPoors { get { return HitCounters[(int)PlayerAttackSuccessLevel.POOR]; } }
+        public int NumberMisses { get { return HitCounters[(int)PlayerAttackSuccessLevel.FAILED]; } }
         public int NumberTimesAttacked { get; private set; }
 
         private int Medal1Points { get; set; }

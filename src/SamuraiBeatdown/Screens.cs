@@ -267,6 +267,15 @@ namespace SamuraiBeatdown
 			m_initingGameScreen = true;
 		}
 		
+		public void DisplayGameScreen()
+		{
+			GameScreen.Instance.InitScene();
+			Director.Instance.ReplaceScene(GameScreen.Instance);
+			GameScreen.Instance.ScheduleUpdate();
+			UISystem.SetScene(EmptyScene.Instance);
+			PlayerInput.Instance.Reset();
+		}
+		
 		public void PauseGameScreen() {
 			PauseScene.Instance.InitScene();
 			UISystem.SetScene(PauseScene.Instance);
@@ -292,6 +301,20 @@ namespace SamuraiBeatdown
 			UISystem.SetScene(LevelStatsScene.Instance);
 		
 			IsInMenu = true;
+		}
+		
+		public void SwitchToTutorialScene()
+		{
+			m_tutorial = true;
+			IsInMenu = false;
+			MenuMusicPlayer.Instance.Stop();
+			
+			DeinitAllBut(TutorialScreen.Instance, TutorialIntroScene.Instance, TutorialComboScene.Instance, TutorialTapScreenPromptScene.Instance, TutorialFrenzyScene.Instance, TutorialEndScene.Instance);
+			Director.Instance.ReplaceScene(TutorialScreen.Instance);
+			TutorialScreen.Instance.ScheduleUpdate();
+			
+			UISystem.SetScene(TutorialIntroScene.Instance);
+			PlayerInput.Instance.Reset();
 		}
 		
 		public void SwitchToTutorialPlayScene()

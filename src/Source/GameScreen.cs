@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.UI;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Audio;

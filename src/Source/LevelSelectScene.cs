@@ -6,7 +6,6 @@ using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.HighLevel.UI;
 using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 namespace SamuraiBeatdown
 {

@@ -1,6 +1,4 @@
 using System;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;

@@ -3,9 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;
-using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.UI;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 namespace SamuraiBeatdown
 {

@@ -5,7 +5,6 @@ using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.UI;
 
 

@@ -34,7 +34,7 @@ namespace SamuraiBeatdown
             if (!m_initialised) 
             {
                 // make fonts & get font widths
-                m_font = Game.Instance.GetDefaultFont(24);
+                m_font = Game.Instance.GetDefaultFont(24, FontStyle.Regular);
                 TextureCoordsDictionary texCoords = GameScreen.Instance.GeneralTextureCoords;
                 TextureCoords coords = texCoords.Get("attacktext");
 
@@ -51,8 +51,8 @@ namespace SamuraiBeatdown
                 // get colours for each level
                 const float BLEND = 1;
                 m_colours = new Vector4[(int)PlayerAttackSuccessLevel.MAX_SUCCESS_LEVELS];
-                m_colours[(int)PlayerAttackSuccessLevel.MISSED] = new Vector4(158.0f/255.0f, 0.0f, 0.0f, BLEND);
-                m_colours[(int)PlayerAttackSuccessLevel.NICE] = new Vector4(230.0f / 255.0f, 100.0f / 255.0f, 0.0f, BLEND);
+                m_colours[(int)PlayerAttackSuccessLevel.FAILED] = new Vector4(158.0f/255.0f, 0.0f, 0.0f, BLEND);
+                m_colours[(int)PlayerAttackSuccessLevel.POOR] = new Vector4(230.0f / 255.0f, 100.0f / 255.0f, 0.0f, BLEND);
                 m_colours[(int)PlayerAttackSuccessLevel.PERFECT] = new Vector4(255 / 255.0f, 190 / 255.0f, 0.0f, BLEND);
                 m_colours[(int)PlayerAttackSuccessLevel.GOOD] = new Vector4(20.0f / 255.0f, 160.0f / 255.0f, 0.0f, BLEND);
 

@@ -9,7 +9,6 @@ using Sce.PlayStation.Core.Imaging;
 using System.Text.RegularExpressions;
 
 using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 namespace SamuraiBeatdown
 {
@@ -366,7 +365,7 @@ namespace SamuraiBeatdown
                     * Game.Instance.ProportionalScreenSizeScaling,
                 fromRight);
 
-            if (success == PlayerAttackSuccessLevel.MISSED)
+            if (success == PlayerAttackSuccessLevel.FAILED)
             {
                 RawCombo = 0;
 
