@@ -39,7 +39,7 @@ namespace Sce.PlayStation.Core.Graphics
 		}
 	}
 
-	public enum TextureFilterMode { Nearest, Linear }
+	public enum TextureFilterMode { Linear }
 
 	public class Texture2D : IDisposable
 	{

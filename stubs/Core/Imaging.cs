@@ -4,7 +4,7 @@ using System;
 
 namespace Sce.PlayStation.Core.Imaging
 {
-	public enum FontStyle { Regular, Bold, Italic }
+	public enum FontStyle { Regular }
 
 	public enum FontAlias { System }
 

@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace Sce.PlayStation.Core.Input
 {
-	public enum TouchStatus { None, Down, Up, Move, Canceled }
+	public enum TouchStatus { Down, Move, Up }
 
 	public struct TouchData
 	{

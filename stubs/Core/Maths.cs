@@ -29,8 +29,6 @@ namespace Sce.PlayStation.Core
 		public static Vector2 operator *(float f, Vector2 a) { return new Vector2(a.X * f, a.Y * f); }
 		public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.X / b.X, a.Y / b.Y); }
 		public static Vector2 operator /(Vector2 a, float f) { return new Vector2(a.X / f, a.Y / f); }
-
-		public override string ToString() { return string.Format("({0:0.##},{1:0.##})", X, Y); }
 	}
 
 	public struct Vector4
@@ -52,7 +50,7 @@ namespace Sce.PlayStation.Core
 	public struct Matrix4
 	{
 		// Column vectors
-		public Vector4 ColumnX, ColumnY, ColumnZ, ColumnW;
+		Vector4 ColumnX, ColumnY, ColumnZ, ColumnW;
 
 		// Rotation about X, then Y, then Z
 		public static Matrix4 RotationXyz(float x, float y, float z)

@@ -102,7 +102,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	public class Camera2D : ICamera
 	{
 		public Vector2 Center { get; private set; }
-		public float Height { get; private set; }
+		float Height;
 
 		public void SetViewFromViewport()
 		{

@@ -6,8 +6,8 @@ using Sce.PlayStation.Core;
 
 namespace Sce.PlayStation.HighLevel.UI
 {
-	public enum DragDirection { All, Horizontal }
-	public enum FlickDirection { All, Horizontal }
+	public enum DragDirection { Horizontal }
+	public enum FlickDirection { Horizontal }
 
 	public abstract class GestureDetector
 	{
@@ -51,7 +51,7 @@ namespace Sce.PlayStation.HighLevel.UI
 		internal DragEventArgs(Vector2 local) { LocalPosition = local; }
 	}
 
-	// Fires on every move once the finger has gone 10 pixels (sideways, for a horizontal drag)
+	// Fires on every move once the finger has gone 10 pixels sideways (the game only drags horizontally)
 	public class DragGestureDetector : GestureDetector
 	{
 		bool m_dragging;
@@ -68,8 +68,7 @@ namespace Sce.PlayStation.HighLevel.UI
 			else if (type == TouchEventType.Move)
 			{
 				if (!m_dragging)
-					m_dragging = Direction == DragDirection.Horizontal ? Math.Abs(moved.X) >= 10 && Math.Abs(moved.X) >= Math.Abs(moved.Y)
-						: Math.Abs(moved.X) + Math.Abs(moved.Y) >= 10;
+					m_dragging = Math.Abs(moved.X) >= 10 && Math.Abs(moved.X) >= Math.Abs(moved.Y);
 				if (m_dragging && DragDetected != null)
 					DragDetected(this, new DragEventArgs(position - Widget.WorldPosition));
 			}
@@ -83,7 +82,7 @@ namespace Sce.PlayStation.HighLevel.UI
 		internal FlickEventArgs(Vector2 speed) { Speed = speed; }
 	}
 
-	// A release moving faster than 500 pixels a second over its last 100 ms
+	// A release moving sideways faster than 500 pixels a second over its last 100 ms (the game only flicks horizontally)
 	public class FlickGestureDetector : GestureDetector
 	{
 		readonly List<KeyValuePair<float, Vector2>> m_track = new List<KeyValuePair<float, Vector2>>();
@@ -102,9 +101,8 @@ namespace Sce.PlayStation.HighLevel.UI
 				return;
 			float seconds = (m_track[m_track.Count - 1].Key - m_track[0].Key) / 1000;
 			Vector2 speed = seconds > 0 ? (position - m_track[0].Value) / seconds : Vector2.Zero;
-			if (Direction == FlickDirection.Horizontal)
-				speed.Y = 0;
-			if (Math.Abs(speed.X) + Math.Abs(speed.Y) > 500 && FlickDetected != null)
+			speed.Y = 0;
+			if (Math.Abs(speed.X) > 500 && FlickDetected != null)
 				FlickDetected(this, new FlickEventArgs(speed));
 		}
 	}

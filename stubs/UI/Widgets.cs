@@ -10,12 +10,12 @@ using Sce.PlayStation.Core.Imaging;
 namespace Sce.PlayStation.HighLevel.UI
 {
 	public enum BlendMode { Normal, Additive }
-	public enum PivotType { TopLeft, MiddleCenter, Center = MiddleCenter, BottomRight }
+	public enum PivotType { MiddleCenter, Center = MiddleCenter, BottomRight }
 	public enum ImageScaleType { Center, Fit, AspectInside }
 	public enum ButtonStyle { Custom, CustomImage = Custom }
 	public enum HorizontalAlignment { Left, Center, Right }
-	public enum VerticalAlignment { Top, Center, Bottom }
-	public enum LineBreak { Character, Word }
+	public enum VerticalAlignment { Center }
+	public enum LineBreak { Word }
 	public enum TextTrimming { None, Character }
 	public enum FocusStyle { Manual }
 
