@@ -305,7 +305,7 @@ namespace SamuraiBeatdown
 
 		public void AddProjectileKilledEffect(int count, Bounds2 position)
 		{
-
+			AddEnemyKilledEffect(count, position, SMOKE_END_COLOUR);
 		}
 
 		public void AddBirds(int count, Bounds2 position)
@@ -339,7 +339,7 @@ namespace SamuraiBeatdown
 
 		public void AddProjectileEscapeEffect(int count, Bounds2 position)
 		{
-
+			AddSmoke(count, position);
 		}
 		#endregion
 		
