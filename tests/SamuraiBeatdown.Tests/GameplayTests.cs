@@ -62,6 +62,14 @@ namespace SamuraiBeatdown.Tests
 			return judgement;
 		}
 
+		// The screen is the UI scene's, and shows these texts
+		static void Shows(string screen, string scene, params string[] texts)
+		{
+			Assert.StartsWith(scene, screen);
+			foreach (string text in texts)
+				Assert.Contains("\"" + text + "\"", screen);
+		}
+
 		// A value on the stats screen, the label after its name's
 		static int Stat(string screen, string name)
 		{
@@ -118,11 +126,7 @@ namespace SamuraiBeatdown.Tests
 				+ "tap 480 272\nwait 1\n" + Pause + "\nwait 0.5\ntap 206 299\nwait 1.5\nscreen", GameRun.Save(0.5f));
 
 			string[] screens = Screens(output);
-			Assert.StartsWith("PauseScene", screens[0]);
-			Assert.Contains("\"Paused\"", screens[0]);
-			Assert.Contains("\"Resume\"", screens[0]);
-			Assert.Contains("\"Restart\"", screens[0]);
-			Assert.Contains("\"Exit\"", screens[0]);
+			Shows(screens[0], "PauseScene", "Paused", "Resume", "Restart", "Exit");
 			Assert.Equal(screens[0], screens[1]);
 			// After 2 s paused the ninja due at 4 s is struck on time 1 s after Resume
 			Assert.StartsWith("EmptyScene", screens[2]);
@@ -143,10 +147,7 @@ namespace SamuraiBeatdown.Tests
 				+ "tap 480 272\nwait 10\ntap 249 306\nwait 1.5\nscreen", GameRun.Save(0.5f));
 
 			string[] screens = Screens(output);
-			Assert.StartsWith("PlayerDeathScene", screens[0]);
-			Assert.Contains("\"Game over\"", screens[0]);
-			Assert.Contains("\"Retry\"", screens[0]);
-			Assert.Contains("\"Menu\"", screens[0]);
+			Shows(screens[0], "PlayerDeathScene", "Game over", "Retry", "Menu");
 			Assert.StartsWith("EmptyScene", screens[1]);
 			Assert.Contains("Tap to start", Labels(screens[1]));
 			Assert.Contains("scene PlayerDeathScene\nscene LevelSelectScene\nscreen LevelSelectScene", output);
@@ -162,9 +163,7 @@ namespace SamuraiBeatdown.Tests
 				(27, "screen\ntap 752 415\nwait 1.5\nscreen")), GameRun.Save(0.5f, (0, 0, 200, false)));
 
 			string stats = Screens(output)[0];
-			Assert.StartsWith("LevelStatsScene", stats);
-			Assert.Contains("\"Level complete\"", stats);
-			Assert.Contains("\"New high score!\"", stats);
+			Shows(stats, "LevelStatsScene", "Level complete", "New high score!");
 			int score = Stat(stats, "Score"), perfects = Stat(stats, "Perfect hits"), goods = Stat(stats, "Good hits");
 			Assert.Equal(5, perfects + goods);
 			Assert.Equal(100 * perfects + 50 * goods, score);
@@ -180,10 +179,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.InRange((double)save.Element("TotalPlayTime"), 19, 21);
 
 			// Continue: level select, with level 2 unlocked and the new high score
-			string levelSelect = Screens(output)[1];
-			Assert.StartsWith("LevelSelectScene", levelSelect);
-			Assert.Contains("\"Level 2\"", levelSelect);
-			Assert.Contains("\"" + score + "\"", levelSelect);
+			Shows(Screens(output)[1], "LevelSelectScene", "Level 2", score.ToString());
 		}
 	}
 }
