@@ -24,16 +24,18 @@ namespace SamuraiBeatdown.Tests
 		// The level-select tick, then the tap that starts the level
 		const string TickAndStart = "tap 752 415\nwait 2\ntap 480 272\n";
 
-		// Each command at its time on the level's music clock, in s after the start tap. A command starts the frame
-		// after the one before ends, and a tap takes two frames: the waits make up for that
+		// Each command at its time on the level's music clock, in s after the start tap. The game runs a frame each
+		// 1/60 s; a command starts the frame after the one before ends (a tap takes two frames, `screen` none), so
+		// each wait ends half a frame before the frame due
 		static string AtMusicTimes(params (double time, string command)[] commands)
 		{
 			var script = new StringBuilder();
-			double now = 2 / 60.0;
+			int frame = 2;
 			foreach (var c in commands)
 			{
-				script.Append("wait " + (c.time - now - 0.5 / 60).ToString("F3") + "\n" + c.command + "\n");
-				now = c.time + (c.command.StartsWith("tap") ? 2 / 60.0 : 0);
+				int due = (int)Math.Round(c.time * 60);
+				script.Append("wait " + ((due - frame - 0.5) / 60).ToString("F4") + "\n" + c.command + "\n");
+				frame = due + (c.command.StartsWith("tap") ? 2 : 0);
 			}
 			return script.ToString();
 		}
@@ -121,6 +123,7 @@ namespace SamuraiBeatdown.Tests
 		[Fact]
 		public void PauseFreezesTheLevelAndItsTrackThenRestartAndExitLeaveIt()
 		{
+			// Resume acts on its tap's second frame, a frame before the wait starts: 59 frames on, the music is at 4 s
 			string output = GameRun.Play(ToLevelSelect(Easy) + TickAndStart + AtMusicTimes((3, Pause + "\nscreen")) + "wait 2\nscreen\ntap 754 299\n"
 				+ "wait 0.975\n" + Left + "\nscreen\n" + Pause + "\nwait 0.5\ntap 480 299\nwait 2\nscreen\n"
 				+ "tap 480 272\nwait 1\n" + Pause + "\nwait 0.5\ntap 206 299\nwait 1.5\nscreen", GameRun.Save(0.5f));
