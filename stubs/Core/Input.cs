@@ -35,6 +35,7 @@ namespace Sce.PlayStation.Core.Input
 		static string[] s_command;
 		static double s_commandStart;
 		static bool s_fingerDown;
+		static bool s_fingerAtEnd;
 
 		// Set by the program to print the screen
 		internal static Action PrintScreen;
@@ -57,6 +58,7 @@ namespace Sce.PlayStation.Core.Input
 					s_command = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 					s_commandStart = s_time.Elapsed.TotalSeconds;
 					s_fingerDown = false;
+					s_fingerAtEnd = false;
 					if (s_command.Length == 0)
 					{
 						s_command = null;
@@ -97,9 +99,10 @@ namespace Sce.PlayStation.Core.Input
 						}
 						float t = (float)Math.Min(1.0, elapsed / duration);
 						float x = Number(1) + (Number(3) - Number(1)) * t, y = Number(2) + (Number(4) - Number(2)) * t;
-						if (elapsed < duration)
+						if (!s_fingerAtEnd)
 						{
 							touches.Add(Finger(TouchStatus.Move, x, y));
+							s_fingerAtEnd = t >= 1;
 							return true;
 						}
 						touches.Add(Finger(TouchStatus.Up, x, y));

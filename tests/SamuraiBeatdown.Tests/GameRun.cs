@@ -67,7 +67,7 @@ namespace SamuraiBeatdown.Tests
 		}
 
 		// /Application is the game's folder and /Documents its save folder, as on the device; run.sh makes them too
-		static void MakeDeviceFolders()
+		public static void MakeDeviceFolders()
 		{
 			string root = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "run.sh")))

@@ -14,6 +14,7 @@ namespace SamuraiBeatdown.Tests
 	{
 		public GameplayRuleTests()
 		{
+			GameRun.MakeDeviceFolders();
 			Director.Initialize(500, 400, null);
 			UISystem.Initialize(Director.Instance.GL.Context);
 			Game.Instance = new Game();

@@ -15,6 +15,7 @@ namespace SamuraiBeatdown.Tests
 	{
 		public MenuRuleTests()
 		{
+			GameRun.MakeDeviceFolders();
 			if (Game.Instance != null)
 				return;
 			Director.Initialize(500, 400, null);
