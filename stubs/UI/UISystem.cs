@@ -115,22 +115,30 @@ namespace Sce.PlayStation.HighLevel.UI
 			Console.WriteLine("screen " + (s_scene == null ? "none" : s_scene.GetType().Name));
 			if (s_scene != null)
 				foreach (Widget child in s_scene.RootWidget.Children)
-					PrintWidget(child);
+					PrintWidget(child, new Vector2(float.MinValue, float.MinValue), new Vector2(float.MaxValue, float.MaxValue), 1);
 			if (Director.Instance != null)
 				foreach (string text in Director.Instance.VisibleLabels())
 					Console.WriteLine("  game label \"" + text + "\"");
 		}
 
-		static void PrintWidget(Widget widget)
+		// A widget wholly outside its clipping ancestors' rectangle (clipMin to clipMax) is not shown; its alpha is its
+		// own times its ancestors'
+		static void PrintWidget(Widget widget, Vector2 clipMin, Vector2 clipMax, float alpha)
 		{
-			if (!widget.Visible)
-				return;
 			Vector2 p = widget.WorldPosition;
+			alpha *= widget.Alpha;
+			if (!widget.Visible || p.X >= clipMax.X || p.Y >= clipMax.Y || p.X + widget.Width <= clipMin.X || p.Y + widget.Height <= clipMin.Y)
+				return;
+			if (widget.Clip)
+			{
+				clipMin = new Vector2(Math.Max(clipMin.X, p.X), Math.Max(clipMin.Y, p.Y));
+				clipMax = new Vector2(Math.Min(clipMax.X, p.X + widget.Width), Math.Min(clipMax.Y, p.Y + widget.Height));
+			}
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} {1:0},{2:0} {3:0}x{4:0}{5}{6}",
 				widget.GetType().Name, p.X, p.Y, widget.Width, widget.Height, widget.Describe(),
-				widget.Alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " alpha={0:0.00}", widget.Alpha) : ""));
+				alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " alpha={0:0.00}", alpha) : ""));
 			foreach (Widget child in widget.Children)
-				PrintWidget(child);
+				PrintWidget(child, clipMin, clipMax, alpha);
 		}
 	}
 

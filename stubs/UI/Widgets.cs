@@ -238,7 +238,7 @@ namespace Sce.PlayStation.HighLevel.UI
 
 		public ImageAsset(Texture2D texture)
 		{
-			Name = System.IO.Path.GetFileName(texture.FileName);
+			Name = texture.FileName.Replace("/Application/", "");
 			Width = texture.Width;
 			Height = texture.Height;
 		}

@@ -163,7 +163,7 @@ namespace SamuraiBeatdown.Tests
 		public void FinishingTheTrackShowsTheStatsAndUnlocksTheNextLevel()
 		{
 			string output = GameRun.Play(ToLevelSelect(Easy) + TickAndStart + AtMusicTimes((4, Left), (6.5, Right), (9, Left), (11.5, Right), (14, Left),
-				(27, "screen\ntap 752 415\nwait 1.5\nscreen")), GameRun.Save(0.5f, (0, 0, 200, false)));
+				(27, "screen\ntap 752 415\nwait 1.5\nscreen\ndrag 700 250 300 250\nwait 1.5\nscreen")), GameRun.Save(0.5f, (0, 0, 200, false)));
 
 			string stats = Screens(output)[0];
 			Shows(stats, "LevelStatsScene", "Level complete", "New high score!");
@@ -172,7 +172,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(100 * perfects + 50 * goods, score);
 			Assert.Equal(new[] { 5, 5, 0, 0 }, new[] { "Longest streak", "Enemies killed", "Poor hits", "Missed attacks" }.Select(n => Stat(stats, n)));
 			// Medals above 90, 240 and 420 points (GameInfo.xml)
-			Assert.Equal(score > 420 ? 3 : 2, Regex.Matches(stats, @"\[Medal\.png\]").Count);
+			Assert.Equal(score > 420 ? 3 : 2, Regex.Matches(stats, @"\[assets/Medal\.png\]").Count);
 
 			XElement save = XElement.Load(GameRun.SaveFile);
 			XElement easy = save.Descendants("Level").First(l => (int)l.Element("LevelNumber") == 0).Elements("Difficulty").First();
@@ -181,8 +181,10 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(1, (int)save.Element("NumTimesAttacked"));
 			Assert.InRange((double)save.Element("TotalPlayTime"), 19, 21);
 
-			// Continue: level select, with level 2 unlocked and the new high score
-			Shows(Screens(output)[1], "LevelSelectScene", "Level 2", score.ToString());
+			// Continue: level select, with the new high score, and level 2 unlocked on the next page
+			Shows(Screens(output)[1], "LevelSelectScene", "Level 1", score.ToString());
+			Shows(Screens(output)[2], "LevelSelectScene", "Level 2");
+			Assert.DoesNotContain("disabled", Screens(output)[2]);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace SamuraiBeatdown.Tests
 		const string Tick = "tap 752 415\nwait 0.5\n", Back = "tap 208 415\nwait 0.5\n";
 		const string Easy = "tap 224 134\nwait 0.5\n", Medium = "tap 480 134\nwait 0.5\n", Hard = "tap 736 134\nwait 0.5\n";
 		const string NextPage = "drag 700 250 300 250\nwait 1\n";
-		const string SoundFill = "ImageBox 125,103 (\\d+)x38 \\[Slider Fill", MusicFill = "ImageBox 125,217 (\\d+)x38 \\[Slider Fill";
+		const string SoundFill = "ImageBox 125,103 (\\d+)x38 \\[assets/SliderBar/Slider Fill", MusicFill = "ImageBox 125,217 (\\d+)x38 \\[assets/SliderBar/Slider Fill";
 
 		// Level 0 completed on Hard with 1000 points (3 medals there), volumes at 0.3
 		static readonly string Progress = GameRun.Save(0.3f, (0, 2, 1000, true));
@@ -100,9 +100,9 @@ namespace SamuraiBeatdown.Tests
 				+ Back + Back + "screen", Progress);
 
 			List<string> screens = Screens(output);
-			Assert.Contains("[Novice Bar.png]", screens[0]);
-			Assert.Contains("[Adept Bar.png]", screens[1]);
-			Assert.Contains("[Master Bar.png]", screens[2]);
+			Assert.Contains("[assets/Novice Bar.png]", screens[0]);
+			Assert.Contains("[assets/Adept Bar.png]", screens[1]);
+			Assert.Contains("[assets/Master Bar.png]", screens[2]);
 			Assert.Contains("Label 300,361 360x38 \"\"", screens[0]);
 			Assert.Contains("Label 300,361 360x38 \"1000\"", screens[2]);
 			Assert.StartsWith("MenuScene", screens[3]);
@@ -116,12 +116,13 @@ namespace SamuraiBeatdown.Tests
 				+ "drag 300 250 700 250\nwait 1\nscreen\n" + Tick + "wait 2", Progress);
 
 			List<string> screens = Screens(output);
-			Assert.Equal(3, Regex.Matches(screens[0], "\\[Medal.png\\]").Count);
-			Assert.Equal(3, Regex.Matches(screens[0], "\"Locked\"").Count);
+			Assert.Equal(3, Regex.Matches(screens[0], "\\[assets/Medal.png\\]").Count);
+			Assert.Contains("[assets/LockedLevelPreviews/Level 2.png]", screens[1]);
+			Assert.Contains("\"Locked\"", screens[1]);
 			Assert.Contains("Panel -881,82 2720x272", screens[1]);
-			Assert.Contains("[Tick.png] disabled", screens[1]);
+			Assert.Contains("[assets/Buttons/Tick.png] disabled", screens[1]);
 			Assert.Contains("Panel -337,82 2720x272", screens[2]);
-			Assert.DoesNotContain("[Medal.png]", screens[2]);
+			Assert.DoesNotContain("[assets/Medal.png]", screens[2]);
 			Assert.DoesNotContain("disabled", screens[2]);
 			Assert.EndsWith("screen " + screens[2] + "\nscene LoadingScene\nscene EmptyScene\n", output);
 		}
@@ -134,12 +135,13 @@ namespace SamuraiBeatdown.Tests
 			string saved = File.ReadAllText(GameRun.SaveFile);
 			Assert.Contains("<SaveVersion>", saved);
 
-			string output = GameRun.Play(Options + "screen\n" + Back + "tap 480 417\nwait 0.5\n" + Hard + "screen", saved);
+			string output = GameRun.Play(Options + "screen\n" + Back + "tap 480 417\nwait 0.5\n" + Hard + "screen\n" + NextPage + "screen", saved);
 			List<string> screens = Screens(output);
 			Assert.Equal(115, Width(screens[0], SoundFill));
 			Assert.Equal(115, Width(screens[0], MusicFill));
 			Assert.Contains("\"1000\"", screens[1]);
-			Assert.Equal(3, Regex.Matches(screens[1], "\"Locked\"").Count);
+			Assert.Contains("\"Level 2\"", screens[2]);
+			Assert.DoesNotContain("disabled", screens[2]);
 		}
 
 		// J17: a save with a bad number shows the bad-save panel with the reason; a tap goes on to the splash, fresh data
