@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using Sce.PlayStation.HighLevel.UI;
 using Xunit;
 
 // The tests share the device's /Documents folder, so none run in parallel
@@ -66,8 +68,19 @@ namespace SamuraiBeatdown.Tests
 			return xml.Append("</LevelStats></root>").ToString();
 		}
 
+		// Starts the game in this process as EntryPoint does, for tests that call its classes
+		public static void StartInProcess()
+		{
+			MakeDeviceFolders();
+			Director.Initialize(500, 400, null);
+			UISystem.Initialize(Director.Instance.GL.Context);
+			Game.Instance = new Game();
+			Game.Instance.Init();
+			PlayerInput.Instance = new PlayerInput();
+		}
+
 		// /Application is the game's folder and /Documents its save folder, as on the device; run.sh makes them too
-		public static void MakeDeviceFolders()
+		static void MakeDeviceFolders()
 		{
 			string root = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "run.sh")))

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.UI;
 using Xunit;
 
 namespace SamuraiBeatdown.Tests
@@ -14,12 +12,7 @@ namespace SamuraiBeatdown.Tests
 	{
 		public GameplayRuleTests()
 		{
-			GameRun.MakeDeviceFolders();
-			Director.Initialize(500, 400, null);
-			UISystem.Initialize(Director.Instance.GL.Context);
-			Game.Instance = new Game();
-			Game.Instance.Init();
-			PlayerInput.Instance = new PlayerInput();
+			GameRun.StartInProcess();
 			GameScreen.Instance.InitScene();
 		}
 

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Sce.PlayStation.Core.Audio;
-using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.UI;
 using Xunit;
 
 namespace SamuraiBeatdown.Tests
@@ -15,13 +13,7 @@ namespace SamuraiBeatdown.Tests
 	{
 		public MenuRuleTests()
 		{
-			GameRun.MakeDeviceFolders();
-			if (Game.Instance != null)
-				return;
-			Director.Initialize(500, 400, null);
-			UISystem.Initialize(Director.Instance.GL.Context);
-			Game.Instance = new Game();
-			Game.Instance.Init();
+			GameRun.StartInProcess();
 		}
 
 		// J5, J16: the volumes, counts, high scores and completions written come back as they were
