@@ -69,19 +69,9 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public class ShaderProgram : IDisposable
 	{
-		string[] m_uniforms = new string[0];
-
 		public ShaderProgram(string fileName) { }
 
-		public int FindUniform(string name)
-		{
-			int i = Array.IndexOf(m_uniforms, name);
-			if (i >= 0)
-				return i;
-			Array.Resize(ref m_uniforms, m_uniforms.Length + 1);
-			m_uniforms[m_uniforms.Length - 1] = name;
-			return m_uniforms.Length - 1;
-		}
+		public int FindUniform(string name) { return 0; }
 
 		public void SetUniformValue(int index, ref Matrix4 value) { }
 		public void SetAttributeBinding(int index, string name) { }

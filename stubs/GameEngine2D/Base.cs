@@ -1,7 +1,6 @@
 // Stand-in for the PlayStation Mobile SDK (Sce.PlayStation.HighLevel.GameEngine2D.Base): box and transform maths,
 // font maps, colours and the drawing context, which draws nothing.
 using System;
-using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Imaging;
@@ -84,21 +83,11 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 
 	public class ImmediateModeQuads<T> : IDisposable where T : struct
 	{
-		readonly List<T> m_vertices = new List<T>();
-
 		public ImmediateModeQuads(GraphicsContextAlpha gl, uint maxQuads, params VertexFormat[] formats) { }
 
-		public void ImmBeginQuads(uint numQuads) { m_vertices.Clear(); }
-
-		public void ImmAddQuad(T bottomLeft, T bottomRight, T topLeft, T topRight)
-		{
-			m_vertices.Add(bottomLeft);
-			m_vertices.Add(bottomRight);
-			m_vertices.Add(topLeft);
-			m_vertices.Add(topRight);
-		}
-
-		public void ImmEndQuads() { m_vertices.Clear(); }
+		public void ImmBeginQuads(uint numQuads) { }
+		public void ImmAddQuad(T bottomLeft, T bottomRight, T topLeft, T topRight) { }
+		public void ImmEndQuads() { }
 
 		public void Dispose() { }
 	}

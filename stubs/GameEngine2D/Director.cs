@@ -102,17 +102,14 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	public class Camera2D : ICamera
 	{
 		public Vector2 Center { get; private set; }
-		float Height;
 
 		public void SetViewFromViewport()
 		{
-			Height = 544;
 			Center = new Vector2(480, 272);
 		}
 
 		public void SetViewFromHeightAndCenter(float height, Vector2 center)
 		{
-			Height = height;
 			Center = center;
 		}
 	}
