@@ -2,6 +2,7 @@ using System;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using SamuraiBeatdown;
 using System.IO;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Linq;
 
@@ -41,13 +42,13 @@ namespace SamuraiBeatdown
 
 				try
 				{
-					Game.Instance.SoundEffectVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("SoundEffectsVolume").FirstOrDefault()).Value);
-					Game.Instance.MusicVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("MusicVolume").FirstOrDefault()).Value);
+					Game.Instance.SoundEffectVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("SoundEffectsVolume").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
+					Game.Instance.MusicVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("MusicVolume").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
 				}
 				catch(NullReferenceException) {} // In case this is the old version of the save file format
 				
 				Game.Instance.GameData.NumberFrenzies = Convert.ToInt32(((XElement)doc.Descendants("NumFrenzies").FirstOrDefault()).Value);
-				Game.Instance.GameData.TotalTimePlayed = Convert.ToDouble(((XElement)doc.Descendants("TotalPlayTime").FirstOrDefault()).Value);
+				Game.Instance.GameData.TotalTimePlayed = Convert.ToDouble(((XElement)doc.Descendants("TotalPlayTime").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
 				Game.Instance.GameData.NumberEnemiesKilled = Convert.ToInt32(((XElement)doc.Descendants("NumEnemiesKilled").FirstOrDefault()).Value);
 				Game.Instance.GameData.NumberTimesAttacked = Convert.ToInt32(((XElement)doc.Descendants("NumTimesAttacked").FirstOrDefault()).Value);
 				

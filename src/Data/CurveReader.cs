@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -34,8 +35,8 @@ namespace SamuraiBeatdown
             XElement[] points = xmlFile.Descendants("Point").ToArray();
             for (int i = 0; i < points.Length; i++)
             {
-                float xpos = (float)Convert.ToDecimal(points[i].Attribute("X").Value);
-                float ypos = (float)Convert.ToDecimal(points[i].Attribute("Y").Value);
+                float xpos = (float)Convert.ToDecimal(points[i].Attribute("X").Value, CultureInfo.InvariantCulture);
+                float ypos = (float)Convert.ToDecimal(points[i].Attribute("Y").Value, CultureInfo.InvariantCulture);
                 curve.AddPoint(new Vector2(xpos * Game.Instance.ActualScreenSize.X, ypos * Game.Instance.ActualScreenSize.Y));
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -27,14 +28,14 @@ namespace SamuraiBeatdown
                 Vector4[] particleColours = new Vector4[particleColourXmlElems.Length];
                 for (int j = 0; j < particleColours.Length; j++)
                 {
-                    float r = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("R").Value);
-                    float g = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("G").Value);
-                    float b = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("B").Value);
-                    float a = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("A").Value);
+                    float r = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("R").Value, CultureInfo.InvariantCulture);
+                    float g = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("G").Value, CultureInfo.InvariantCulture);
+                    float b = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("B").Value, CultureInfo.InvariantCulture);
+                    float a = (float)Convert.ToDouble(particleColourXmlElems[j].Attribute("A").Value, CultureInfo.InvariantCulture);
                     particleColours[j] = new Vector4(r, g, b, a);
                 }
                 XElement spriteCentreElem = infos[i].Descendants("SpriteCentre").FirstOrDefault();
-                Vector2 spriteCentre = new Vector2((float)Convert.ToDouble(spriteCentreElem.Attribute("X").Value), (float)Convert.ToDouble(spriteCentreElem.Attribute("Y").Value));
+                Vector2 spriteCentre = new Vector2((float)Convert.ToDouble(spriteCentreElem.Attribute("X").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(spriteCentreElem.Attribute("Y").Value, CultureInfo.InvariantCulture));
 
                 bool isRotating = infos[i].Descendants("RotatingProjectile").Count() > 0;
                 bool isProjectile = infos[i].Descendants("Projectile").Count() > 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Sce.PlayStation.HighLevel.GameEngine2D;
@@ -77,6 +78,17 @@ namespace SamuraiBeatdown.Tests
 			Game.Instance = new Game();
 			Game.Instance.Init();
 			PlayerInput.Instance = new PlayerInput();
+		}
+
+		// Runs the action as on a device whose locale writes decimals with a comma and groups thousands with a point
+		public static void InCommaLocale(Action action)
+		{
+			CultureInfo was = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try { action(); }
+			finally { CultureInfo.CurrentCulture = was; }
 		}
 
 		// /Application is the game's folder and /Documents its save folder, as on the device; run.sh makes them too

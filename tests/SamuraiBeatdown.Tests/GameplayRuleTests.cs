@@ -148,6 +148,16 @@ namespace SamuraiBeatdown.Tests
 			File.WriteAllText(Path.Combine(folder, "Bad.xml"), "<Curve><Point");
 			Assert.Throws<XmlException>(() => CurveReader.Read(folder));
 			Directory.Delete(folder, true);
+
+			// A curve runs to its last point; curves and enemy info read the same in a locale that writes decimals with a comma
+			Curve curve = curves.GetCurve("Left");
+			Assert.Equal(0.45f * Game.Instance.ActualScreenSize.X, curve.GetPosition(1).X, 3);
+			GameRun.InCommaLocale(() =>
+			{
+				Assert.Equal(curve.GetPosition(0.5f), new CurveList(0).GetCurve("Left").GetPosition(0.5f));
+				Assert.Equal(enemies["ninja"].SpriteCentre, EnemyInfoReader.Read()["ninja"].SpriteCentre);
+				Assert.Equal(enemies["ninja"].ParticleColours, EnemyInfoReader.Read()["ninja"].ParticleColours);
+			});
 		}
 	}
 }

@@ -38,6 +38,13 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(1234, data.LevelsData[2].DifficultiesData[1].HighScore);
 			Assert.True(data.LevelsData[2].DifficultiesData[1].Completed);
 			Assert.False(data.LevelsData[2].DifficultiesData[0].Completed);
+
+			// A device whose locale writes decimals with a comma reads the save's decimals the same
+			data.TotalTimePlayed = 12.5;
+			GameDataWriter.Write(data);
+			GameRun.InCommaLocale(() => Assert.Null(GameDataReader.Read()));
+			Assert.Equal(0.75f, Game.Instance.MusicVolume);
+			Assert.Equal(12.5, Game.Instance.GameData.TotalTimePlayed);
 		}
 
 		// J17: an unreadable save gives the reason and fresh data; a save without volumes (old format) is no error

@@ -45,7 +45,7 @@ namespace SamuraiBeatdown
             float oneSectionPercentage = overallProgressPercentage * numSections;
 
             // which of the sections we're doing
-            int section = (int)Math.Floor(oneSectionPercentage);
+            int section = Math.Min((int)Math.Floor(oneSectionPercentage), numSections - 1); // at 1 the end of the last section
 
             // how far along the thing we're on
             float subSectionPercentage = oneSectionPercentage - section;
