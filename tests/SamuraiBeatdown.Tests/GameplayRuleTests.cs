@@ -155,8 +155,9 @@ namespace SamuraiBeatdown.Tests
 			GameRun.InCommaLocale(() =>
 			{
 				Assert.Equal(curve.GetPosition(0.5f), new CurveList(0).GetCurve("Left").GetPosition(0.5f));
-				Assert.Equal(enemies["ninja"].SpriteCentre, EnemyInfoReader.Read()["ninja"].SpriteCentre);
-				Assert.Equal(enemies["ninja"].ParticleColours, EnemyInfoReader.Read()["ninja"].ParticleColours);
+				EnemyInfo ninja = EnemyInfoReader.Read()["ninja"];
+				Assert.Equal(enemies["ninja"].SpriteCentre, ninja.SpriteCentre);
+				Assert.Equal(enemies["ninja"].ParticleColours, ninja.ParticleColours);
 			});
 		}
 	}
