@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Sce.PlayStation.Core;
 using Xunit;
 
 namespace SamuraiBeatdown.Tests
@@ -152,6 +153,9 @@ namespace SamuraiBeatdown.Tests
 			// A curve runs to its last point; curves and enemy info read the same in a locale that writes decimals with a comma
 			Curve curve = curves.GetCurve("Left");
 			Assert.Equal(0.45f * Game.Instance.ActualScreenSize.X, curve.GetPosition(1).X, 3);
+			Curve point = new Curve("Point");
+			point.AddPoint(new Vector2(5, 7));
+			Assert.Equal(new Vector2(5, 7), point.GetPosition(1));
 			GameRun.InCommaLocale(() =>
 			{
 				Assert.Equal(curve.GetPosition(0.5f), new CurveList(0).GetCurve("Left").GetPosition(0.5f));

@@ -45,7 +45,7 @@ namespace SamuraiBeatdown
             float oneSectionPercentage = overallProgressPercentage * numSections;
 
             // which of the sections we're doing
-            int section = Math.Min((int)Math.Floor(oneSectionPercentage), numSections - 1); // at 1 the end of the last section
+            int section = Math.Min((int)Math.Floor(oneSectionPercentage), Math.Max(numSections - 1, 0)); // at 1 the end of the last section
 
             // how far along the thing we're on
             float subSectionPercentage = oneSectionPercentage - section;
