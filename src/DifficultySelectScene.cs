@@ -122,10 +122,10 @@ namespace SamuraiBeatdown
 			MovingBackgroundPanel.SetPosition(Background.X + Background.Width/2 - MovingBackgroundPanel.Width/2,
 				Background.Y + Background.Height/2 - MovingBackgroundPanel.Height/2);
 			
-			MovingBackground.PivotType = PivotType.Center;
-			MovingBackground1.PivotType = PivotType.Center;
-			MovingBackground2.PivotType = PivotType.Center;
-			MovingBackground3.PivotType = PivotType.Center;
+			MovingBackground.PivotType = PivotType.MiddleCenter;
+			MovingBackground1.PivotType = PivotType.MiddleCenter;
+			MovingBackground2.PivotType = PivotType.MiddleCenter;
+			MovingBackground3.PivotType = PivotType.MiddleCenter;
 			
 			MovingBackground.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, 0.0f);
 			MovingBackground1.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, 0.5f*(float)Math.PI);

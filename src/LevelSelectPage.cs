@@ -154,7 +154,7 @@ namespace SamuraiBeatdown
 
 			Button button1 = new Button();
 			disposables.Add(button1);
-			button1.Style = ButtonStyle.CustomImage;
+			button1.Style = ButtonStyle.Custom;
 			button1.CustomImage = button1settings;
 			button1.SetSize(normImageAsset.Width * Game.Instance.ProportionalScreenSizeScaling,
 				normImageAsset.Height * Game.Instance.ProportionalScreenSizeScaling);

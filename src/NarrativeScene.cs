@@ -160,7 +160,7 @@ namespace SamuraiBeatdown
 
             if(m_panels != null && m_panels[m_currentSlide] != null)
             {
-                m_panelPauseEffect = new ZoomEffect(m_panels[m_currentSlide], 4000.0f, 1.0f, ZoomEffectInterpolator.SPEED_DOWN);
+                m_panelPauseEffect = new ZoomEffect(m_panels[m_currentSlide], 4000.0f, 1.0f, ZoomEffectInterpolator.EaseOutQuad);
                 m_panelPauseEffect.Start();
                 m_panelPauseEffect.EffectStopped += delegate {
                     PauseEnded();
@@ -174,7 +174,7 @@ namespace SamuraiBeatdown
                 
             if(m_panels != null && m_panels[m_currentSlide] != null)
             {
-                m_textFadeOutEffect = new FadeOutEffect(m_textPanels[m_currentSlide], 800.0f, FadeOutEffectInterpolator.ZERO);
+                m_textFadeOutEffect = new FadeOutEffect(m_textPanels[m_currentSlide], 800.0f, FadeOutEffectInterpolator.Linear);
                 m_textFadeOutEffect.Start();
                 
                 m_textFadeOutEffect.EffectStopped += delegate {
@@ -198,7 +198,7 @@ namespace SamuraiBeatdown
             if(m_panels != null && m_panels[m_currentSlide] != null)
             {
                 m_panels[m_currentSlide].Visible = true;
-                m_panelFadeInEffect = new FadeInEffect(m_panels[m_currentSlide], 2000.0f, FadeInEffectInterpolator.ZERO);
+                m_panelFadeInEffect = new FadeInEffect(m_panels[m_currentSlide], 2000.0f, FadeInEffectInterpolator.Linear);
                 m_panelFadeInEffect.Start();
 
                 m_panelFadeInEffect.EffectStopped += delegate {

@@ -4,9 +4,9 @@ using System;
 
 namespace Sce.PlayStation.HighLevel.UI
 {
-	public enum FadeInEffectInterpolator { ZERO }
-	public enum FadeOutEffectInterpolator { ZERO, Linear = ZERO }
-	public enum ZoomEffectInterpolator { SPEED_DOWN, EaseOutQuad = SPEED_DOWN }
+	public enum FadeInEffectInterpolator { Linear }
+	public enum FadeOutEffectInterpolator { Linear }
+	public enum ZoomEffectInterpolator { EaseOutQuad }
 
 	public abstract class Effect
 	{

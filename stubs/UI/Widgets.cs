@@ -10,9 +10,9 @@ using Sce.PlayStation.Core.Imaging;
 namespace Sce.PlayStation.HighLevel.UI
 {
 	public enum BlendMode { Normal, Additive }
-	public enum PivotType { MiddleCenter, Center = MiddleCenter, BottomRight }
+	public enum PivotType { MiddleCenter, BottomRight }
 	public enum ImageScaleType { Center, Fit, AspectInside }
-	public enum ButtonStyle { Custom, CustomImage = Custom }
+	public enum ButtonStyle { Custom }
 	public enum HorizontalAlignment { Left, Center, Right }
 	public enum VerticalAlignment { Center }
 	public enum LineBreak { Word }
