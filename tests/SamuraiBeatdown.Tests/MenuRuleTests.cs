@@ -16,7 +16,7 @@ namespace SamuraiBeatdown.Tests
 			GameRun.StartInProcess();
 		}
 
-		// J5, J16: the volumes, counts, high scores and completions written come back as they were
+		// The volumes, counts, high scores and completions written come back as they were
 		[Fact]
 		public void SaveRoundTrip()
 		{
@@ -47,7 +47,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(12.5, Game.Instance.GameData.TotalTimePlayed);
 		}
 
-		// J17: an unreadable save gives the reason and fresh data; a save without volumes (old format) is no error
+		// An unreadable save gives the reason and fresh data; a save without volumes (old format) is no error
 		[Fact]
 		public void UnreadableSaveGivesReasonAndFreshData()
 		{
@@ -73,7 +73,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(500, Game.Instance.GameData.LevelsData[1].DifficultiesData[2].HighScore);
 		}
 
-		// J9: level 0 is always open; a level opens when it or the level before was completed
+		// Level 0 is always open; a level opens when it or the level before was completed
 		[Fact]
 		public void LevelIsUnlockedOnceTheLevelBeforeIsCompleted()
 		{
@@ -90,7 +90,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.True(data.LevelIsUnlocked(4));
 		}
 
-		// J18: fr, it, de and es pick their own string table, holding every English key; anything else is English
+		// French, Italian, German and Spanish pick their own string table, holding every English key; anything else is English
 		[Fact]
 		public void SystemLanguagePicksItsStrings()
 		{
@@ -116,7 +116,7 @@ namespace SamuraiBeatdown.Tests
 			}
 		}
 
-		// G9: the menu music plays at the music volume, not the sound one
+		// The menu music plays at the music volume, not the sound one
 		[Fact]
 		public void MenuMusicFollowsMusicVolume()
 		{

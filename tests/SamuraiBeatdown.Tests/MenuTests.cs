@@ -38,7 +38,7 @@ namespace SamuraiBeatdown.Tests
 			return float.Parse(XDocument.Load(GameRun.SaveFile).Descendants(name).First().Value, CultureInfo.InvariantCulture);
 		}
 
-		// J3: with no save, Play asks about the tutorial; the cross writes the save and opens difficulty select
+		// With no save, Play asks about the tutorial; the cross writes the save and opens difficulty select
 		[Fact]
 		public void FirstPlayAsksAboutTutorialAndCrossOpensDifficultySelect()
 		{
@@ -49,7 +49,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(0.5f, Saved("MusicVolume"));
 		}
 
-		// J5: dragging the sliders moves them; the tick saves both volumes, back leaves the saved ones
+		// Dragging the sliders moves them; the tick saves both volumes, back leaves the saved ones
 		[Fact]
 		public void OptionsTickSavesVolumesAndBackLeavesThem()
 		{
@@ -62,7 +62,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(Width(screens[0], SoundFill), Width(screens[1], SoundFill));
 		}
 
-		// J6: Options > Delete: the cross keeps the save as it was, the tick clears scores and unlocks and rewrites it
+		// Options > Delete: the cross keeps the save as it was, the tick clears scores and unlocks and rewrites it
 		[Fact]
 		public void DeleteClearsScoresAndUnlocksOnlyOnTick()
 		{
@@ -77,7 +77,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(6, Regex.Matches(save, "<LevelNumber>").Count);
 		}
 
-		// J7: the credits scroll up and come back to Options by themselves; Back returns at once
+		// The credits scroll up and come back to Options by themselves; Back returns at once
 		[Fact]
 		public void CreditsScrollBackToOptions()
 		{
@@ -92,7 +92,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(2, Regex.Matches(output, "scene OptionsScene\nscreen OptionsScene").Count);
 		}
 
-		// J8: Easy, Medium and Hard each open level select for that difficulty with its scores; Back goes back to the menu
+		// Easy, Medium and Hard each open level select for that difficulty with its scores; Back goes back to the menu
 		[Fact]
 		public void DifficultiesOpenTheirLevelSelect()
 		{
@@ -108,7 +108,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.StartsWith("MenuScene", screens[3]);
 		}
 
-		// J9: the pages move with a drag; a locked level's tick is disabled and does nothing, an unlocked one's loads it
+		// The pages move with a drag; a locked level's tick is disabled and does nothing, an unlocked one's loads it
 		[Fact]
 		public void LevelSelectPagesAndTick()
 		{
@@ -127,7 +127,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.EndsWith("screen " + screens[2] + "\nscene LoadingScene\nscene EmptyScene\n", output);
 		}
 
-		// J16: volumes, unlocks and high scores the game saved come back at the next start
+		// Volumes, unlocks and high scores the game saved come back at the next start
 		[Fact]
 		public void SavedProgressComesBackAtNextStart()
 		{
@@ -144,7 +144,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.DoesNotContain("disabled", screens[2]);
 		}
 
-		// J17: a save with a bad number shows the bad-save panel with the reason; a tap goes on to the splash, fresh data
+		// A save with a bad number shows the bad-save panel with the reason; a tap goes on to the splash, fresh data
 		[Fact]
 		public void UnreadableSaveShowsReasonThenFreshData()
 		{
@@ -158,7 +158,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.Equal(192, Width(screens[1], SoundFill));
 		}
 
-		// J18: the system language picks the strings
+		// The system language picks the strings
 		[Fact]
 		public void FrenchSystemShowsFrench()
 		{

@@ -5,7 +5,7 @@ namespace SamuraiBeatdown.Tests
 {
 	public class StartTests
 	{
-		// J1: splash, the four story slides, then the menu with its buttons
+		// Splash, the four story slides, then the menu with its buttons
 		[Fact]
 		public void FirstStartShowsSplashStoryThenMenu()
 		{
@@ -18,7 +18,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.False(File.Exists(GameRun.SaveFile));
 		}
 
-		// J2: with a save, taps on the logo and on a slide reach the menu within seconds
+		// With a save, taps on the logo and on a slide reach the menu within seconds
 		[Fact]
 		public void ReturningPlayerSkipsSplashAndStory()
 		{

@@ -6,7 +6,7 @@ namespace SamuraiBeatdown.Tests
 {
 	public class TutorialTests
 	{
-		// J3, tick: with no save, Play asks "first time?"; the tick writes the save and starts the tutorial
+		// With no save, Play asks "first time?"; the tick writes the save and starts the tutorial
 		[Fact]
 		public void FirstPlayTickWritesSaveAndStartsTutorial()
 		{
@@ -17,7 +17,7 @@ namespace SamuraiBeatdown.Tests
 			Assert.True(File.Exists(GameRun.SaveFile));
 		}
 
-		// J4: Menu > Tutorial, intro, a prompt at each enemy (a wrong-side tap shows the hint), combo, frenzy and end
+		// Menu > Tutorial, intro, a prompt at each enemy (a wrong-side tap shows the hint), combo, frenzy and end
 		// panels, back to the menu (level and difficulty at 0); then Play > Easy opens the level select
 		[Fact]
 		public void TutorialRunsThroughItsPanelsBackToMenu()
