@@ -43,15 +43,14 @@ namespace SamuraiBeatdown
 
             double ticksPerBeat = Convert.ToDouble(xmlFile.Descendants("TicksPerBeat").FirstOrDefault().Value);
             double tempo = Convert.ToDouble(xmlFile.Descendants("Tempo").FirstOrDefault().Value);
-            double beatsPerSecond = ticksPerBeat / tempo;
+            double ticksPerMicrosecond = ticksPerBeat / tempo;
             
             XElement[] xattacks = xmlFile.Descendants("Enemy").ToArray();
-            EnemyAttack[] attacks = new EnemyAttack[xattacks.Length];
-            for (int i = 0; i < attacks.Length; i++)
+            for (int i = 0; i < xattacks.Length; i++)
             {
                 string enemyName = xattacks[i].Attribute("EnemyType").Value.ToLower();
                 Curve curve = curves.GetCurve(xattacks[i].Attribute("Spline").Value);
-                double endTime = Convert.ToDouble(xattacks[i].Attribute("EndTime").Value) / beatsPerSecond / 1000000.0;
+                double endTime = Convert.ToDouble(xattacks[i].Attribute("EndTime").Value) / ticksPerMicrosecond / 1000000.0;
                 EnemyAttack attack = new EnemyAttack(enemyName, curve, endTime);
                 attack.IsProjectile = enemyInfos[enemyName].IsProjectile;
                 attack.IsFrenzyEnemy = enemyInfos[enemyName].IsFrenzyEnemy;

@@ -52,10 +52,10 @@ namespace SamuraiBeatdown
             UIColor textColour = new UIColor(1, 1, 1, 1);
             UIColor highlightColor = new UIColor(59.0f / 255.0f, 0.0f, 0.0f, 1);
 
-            TextShadowSettings redShadow = new TextShadowSettings();
-            redShadow.Color = baseColor;
-            redShadow.HorizontalOffset = 0;
-            redShadow.VerticalOffset = 2;
+            TextShadowSettings textShadow = new TextShadowSettings();
+            textShadow.Color = baseColor;
+            textShadow.HorizontalOffset = 0;
+            textShadow.VerticalOffset = 2;
             sceneBackgroundPanel = new Sce.PlayStation.HighLevel.UI.Panel();
             sceneBackgroundPanel.BackgroundColor = baseColor;
             this.disposables.Add(sceneBackgroundPanel);

@@ -85,7 +85,7 @@ namespace SamuraiBeatdown
 			UIColor blackColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f);
 			UIColor whiteColor = new UIColor(1.0f, 1.0f, 1.0f, 1.0f);
 			UIColor sceneBackgroundColor = new UIColor(0.23137255f, 0.0f, 0.0f, 1.0f);
-			UIColor abrownTextColor = new UIColor(0.50980395f, 0.03921569f, 0.0f, 1.0f);
+			UIColor brownTextColor = new UIColor(0.50980395f, 0.03921569f, 0.0f, 1.0f);
 			UIColor grayColor = new UIColor(0.5f, 0.5f, 0.5f, 1.0f);
 			TextShadowSettings darkShadow = new TextShadowSettings{Color = blackColor, HorizontalOffset = 0.0f, VerticalOffset = 2.0f};
 	
@@ -148,7 +148,7 @@ namespace SamuraiBeatdown
 			
 			EasyLabel = GetLabel(38);
 			EasyLabel.Text = Game.StringTable["#easy"];
-			EasyLabel.TextColor = abrownTextColor;
+			EasyLabel.TextColor = brownTextColor;
 			EasyLabel.TextShadow = darkShadow;
 			EasyLabel.SetSize(2.0f*EasyButton.Width, EasyLabel.Font.Size);
 			EasyLabel.SetPosition(EasyButton.X - EasyButton.Width/2, 
@@ -161,7 +161,7 @@ namespace SamuraiBeatdown
 			
 			MediumLabel = GetLabel(EasyLabel.Font);
 			MediumLabel.Text = Game.StringTable["#medium"];
-			MediumLabel.TextColor = abrownTextColor;
+			MediumLabel.TextColor = brownTextColor;
 			MediumLabel.TextShadow = darkShadow;
 			MediumLabel.SetSize(2.0f*MediumButton.Width, MediumLabel.Font.Size);
 			MediumLabel.SetPosition(MediumButton.X - MediumButton.Width/2, EasyLabel.Y);
@@ -173,7 +173,7 @@ namespace SamuraiBeatdown
 			
 			HardLabel = GetLabel(EasyLabel.Font);
 			HardLabel.Text = Game.StringTable["#hard"];
-			HardLabel.TextColor = abrownTextColor;
+			HardLabel.TextColor = brownTextColor;
 			HardLabel.TextShadow = darkShadow;
 			HardLabel.SetSize(2.0f*HardButton.Width, HardLabel.Font.Size);
 			HardLabel.SetPosition(HardButton.X - HardButton.Width/2, EasyLabel.Y);

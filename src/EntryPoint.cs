@@ -75,10 +75,10 @@ using Sce.PlayStation.HighLevel.UI;
 					
 					// Frame time, at least 1ms
 					sw.Stop();
-					float desiredMs = (float) Math.Max (sw.ElapsedMilliseconds, 1.0);
+					float frameMs = (float) Math.Max (sw.ElapsedMilliseconds, 1.0);
 					
 					// Calculate the actual FPS
-					float fps = 1000.0f / desiredMs;
+					float fps = 1000.0f / frameMs;
 				}
 			}
 		}

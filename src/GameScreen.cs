@@ -107,8 +107,7 @@ namespace SamuraiBeatdown
 			if (Game.SOAK_TEST)
 			{
 				Console.Write("Playing level {0}, difficulty {1}\n", Game.Instance.CurrentLevel, Game.Instance.CurrentDifficulty);
-				int num = Game.Instance.Rand.Next(0, 10);
-				if (num == 0)
+				if (Game.Instance.Rand.Next(0, 10) == 0)
 				{
 					Game.PLAY_PERFECTLY = false;
 					Console.Write("Planning to die\n");
@@ -232,9 +231,9 @@ namespace SamuraiBeatdown
 			var touches = PlayerInput.Instance.GetTaps();
 			foreach (var t in touches.Keys)
 			{
-				bool inLeftHalf = touches[t];
+				bool fromRight = touches[t];
 				
-				Level.Instance.Defend(inLeftHalf);
+				Level.Instance.Defend(fromRight);
 				
 				PlayerInput.Instance.SetTouchAsAlreadyUsed(t);
 			}			

@@ -44,13 +44,13 @@ namespace SamuraiBeatdown
 
 			string normalPath = "/Application/assets/LevelPreviews/";
 			string lockedPath = "/Application/assets/LockedLevelPreviews/";
-			NormalImage = GetImageBox2(normalPath + "Level " + level + ".png");
+			NormalImage = GetImageBox(normalPath + "Level " + level + ".png");
 			NormalImage.SetSize(447 * Game.Instance.ProportionalScreenSizeScaling,
 				235 * Game.Instance.ProportionalScreenSizeScaling);
 			NormalImage.SetPosition(Width / 2 - NormalImage.Width / 2, Height / 2 - NormalImage.Height / 2);
 			AddChild(NormalImage);
 
-			NormalBox = GetImageBox2(normalPath + "Level Name Box.png");
+			NormalBox = GetImageBox(normalPath + "Level Name Box.png");
 			NormalBox.SetSize(211 * Game.Instance.ProportionalScreenSizeScaling,
 				66 * Game.Instance.ProportionalScreenSizeScaling);
 			NormalBox.SetPosition(Width / 2 - NormalBox.Width / 2,
@@ -65,12 +65,12 @@ namespace SamuraiBeatdown
 			NormalLabel.Text = Game.StringTable["#" + Game.Instance.GameData.LevelsData[level].LevelName];
 			AddChild(NormalLabel);
 
-			LockedImage = GetImageBox2(lockedPath + "Level " + level + ".png");
+			LockedImage = GetImageBox(lockedPath + "Level " + level + ".png");
 			LockedImage.SetSize(NormalImage.Width, NormalImage.Height);
 			LockedImage.SetPosition(NormalImage.X, NormalImage.Y);
 			AddChild(LockedImage);
 
-			LockedBox = GetImageBox2(lockedPath + "Level Name Box.png");
+			LockedBox = GetImageBox(lockedPath + "Level Name Box.png");
 			LockedBox.SetSize(NormalBox.Width, NormalBox.Height);
 			LockedBox.SetPosition(NormalBox.X, NormalBox.Y);
 			AddChild(LockedBox);
@@ -102,19 +102,19 @@ namespace SamuraiBeatdown
 				tex.Dispose();
 			textures.Clear();
 
-			foreach (ImageAsset tex in assets)
+			foreach (ImageAsset asset in assets)
 			{
-				tex.UnloadFromCache();
-				tex.Dispose();
+				asset.UnloadFromCache();
+				asset.Dispose();
 			}
 			assets.Clear();
 
-			foreach (IDisposable tex in disposables)
-				tex.Dispose();
+			foreach (IDisposable disposable in disposables)
+				disposable.Dispose();
 			disposables.Clear();
 
-			foreach (Widget tex in children)
-				RemoveChild(tex);
+			foreach (Widget child in children)
+				RemoveChild(child);
 			children.Clear();
 
 			NormalImage = null;
@@ -127,7 +127,7 @@ namespace SamuraiBeatdown
 			Sce.PlayStation.HighLevel.UI.UIFont.ClearCache();
 		}
 
-		protected ImageBox GetImageBox2(string imagename)
+		protected ImageBox GetImageBox(string imagename)
 		{
 			ImageBox imageBox = new ImageBox();
 			imageBox.ImageScaleType = ImageScaleType.Fit;
@@ -143,23 +143,23 @@ namespace SamuraiBeatdown
 			ImageAsset normImageAsset = GetImageAsset(normalImageLoc);
 			ImageAsset pressedImageAsset = GetImageAsset(pressedImageLoc);
 
-			ImageAsset buffer4 = disabledImageLoc == null ? normImageAsset : GetImageAsset(disabledImageLoc);
+			ImageAsset disabledImageAsset = disabledImageLoc == null ? normImageAsset : GetImageAsset(disabledImageLoc);
 
-			CustomButtonImageSettings button1settings = new CustomButtonImageSettings();
-			button1settings.BackgroundNormalImage = normImageAsset;
-			button1settings.BackgroundPressedImage = pressedImageAsset;
-			button1settings.BackgroundDisabledImage = buffer4;
+			CustomButtonImageSettings buttonImageSettings = new CustomButtonImageSettings();
+			buttonImageSettings.BackgroundNormalImage = normImageAsset;
+			buttonImageSettings.BackgroundPressedImage = pressedImageAsset;
+			buttonImageSettings.BackgroundDisabledImage = disabledImageAsset;
 
-			button1settings.BackgroundNinePatchMargin = new NinePatchMargin(0, 0, 0, 0);
+			buttonImageSettings.BackgroundNinePatchMargin = new NinePatchMargin(0, 0, 0, 0);
 
-			Button button1 = new Button();
-			disposables.Add(button1);
-			button1.Style = ButtonStyle.Custom;
-			button1.CustomImage = button1settings;
-			button1.SetSize(normImageAsset.Width * Game.Instance.ProportionalScreenSizeScaling,
+			Button button = new Button();
+			disposables.Add(button);
+			button.Style = ButtonStyle.Custom;
+			button.CustomImage = buttonImageSettings;
+			button.SetSize(normImageAsset.Width * Game.Instance.ProportionalScreenSizeScaling,
 				normImageAsset.Height * Game.Instance.ProportionalScreenSizeScaling);
 
-			return button1;
+			return button;
 		}
 
 		protected Label GetLabel(int fontsize)

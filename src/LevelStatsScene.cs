@@ -122,11 +122,11 @@ namespace SamuraiBeatdown
 
 		void CreateWidgets()
 		{
-			UIColor transparentBlack = new UIColor(0.0f, 0.0f, 0.0f, 1.0f);
+			UIColor shadowColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f);
 			UIColor titleBrown = new UIColor(0.2313725f, 0.0f, 0.0f, 1.0f);
 			UIColor titleRed = new UIColor(0.5098039f, 0.03921569f, 0.0f, 1.0f);
 			UIColor white = new UIColor(1.0f, 1.0f, 1.0f, 1.0f);
-			TextShadowSettings shadowSettings = new TextShadowSettings { Color = transparentBlack, HorizontalOffset = 0.0f, VerticalOffset = 2.0f };
+			TextShadowSettings shadowSettings = new TextShadowSettings { Color = shadowColor, HorizontalOffset = 0.0f, VerticalOffset = 2.0f };
 			//Text
 			LevelNameLabel = GetLabel(30);
 			LevelNameLabel.Text = Game.StringTable["#" + Game.Instance.GameData.LevelsData[Game.Instance.CurrentLevel].LevelName];
@@ -398,19 +398,19 @@ namespace SamuraiBeatdown
 		void AddStat(string name, int statvalue)
 		{
 			TextShadowSettings shadowSettings = new TextShadowSettings { Color = new UIColor(0.0f, 0.0f, 0.0f, 1.0f), HorizontalOffset = 0.0f, VerticalOffset = 2.0f };
-			Label statvaluelabel = GetLabel(25);
-			statvaluelabel.Text = name;
-			statvaluelabel.HorizontalAlignment = HorizontalAlignment.Left;
-			statvaluelabel.SetSize(500, 100);
-			float lineheight = statvaluelabel.TextHeight;
-			while (statvaluelabel.TextHeight <= lineheight && statvaluelabel.Width > 30)
+			Label statNameLabel = GetLabel(25);
+			statNameLabel.Text = name;
+			statNameLabel.HorizontalAlignment = HorizontalAlignment.Left;
+			statNameLabel.SetSize(500, 100);
+			float lineheight = statNameLabel.TextHeight;
+			while (statNameLabel.TextHeight <= lineheight && statNameLabel.Width > 30)
 			{
-				statvaluelabel.SetSize(statvaluelabel.Width - 1, statvaluelabel.Height);
+				statNameLabel.SetSize(statNameLabel.Width - 1, statNameLabel.Height);
 			}
-			statvaluelabel.SetSize(statvaluelabel.Width + 1, lineheight);
-			statvaluelabel.SetPosition(statsStart.X, statsStart.Y + m_numStats * lineheight);
-			statvaluelabel.TextShadow = shadowSettings;
-			AddChild(statvaluelabel);
+			statNameLabel.SetSize(statNameLabel.Width + 1, lineheight);
+			statNameLabel.SetPosition(statsStart.X, statsStart.Y + m_numStats * lineheight);
+			statNameLabel.TextShadow = shadowSettings;
+			AddChild(statNameLabel);
 
 			Label numlabel = GetLabel(25);
 			numlabel.Text = (statvalue == 0) ? "0" : statvalue.ToString();
@@ -423,7 +423,7 @@ namespace SamuraiBeatdown
 				numlabel.SetSize(numlabel.Width - 1, numlabel.Height);
 			}
 			numlabel.SetSize(numlabel.Width + 10.0f * Game.Instance.ProportionalScreenSizeScaling, lineheight);
-			numlabel.SetPosition(statsEnd.X - (numlabel.Width), statvaluelabel.Y);
+			numlabel.SetPosition(statsEnd.X - (numlabel.Width), statNameLabel.Y);
 			numlabel.TextShadow = shadowSettings;
 			AddChild(numlabel);
 
@@ -432,8 +432,8 @@ namespace SamuraiBeatdown
 			stopslabel.Text = ". . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . ";
 			stopslabel.HorizontalAlignment = HorizontalAlignment.Right;
 			stopslabel.TextTrimming = TextTrimming.Character;
-			stopslabel.SetSize(statsEnd.X - statsStart.X - statvaluelabel.Width - numlabel.Width, numlabel.Height);
-			stopslabel.SetPosition(statvaluelabel.X + statvaluelabel.Width, statvaluelabel.Y);
+			stopslabel.SetSize(statsEnd.X - statsStart.X - statNameLabel.Width - numlabel.Width, numlabel.Height);
+			stopslabel.SetPosition(statNameLabel.X + statNameLabel.Width, statNameLabel.Y);
 			stopslabel.TextShadow = shadowSettings;
 			AddChild(stopslabel);
 			m_numStats++;

@@ -40,9 +40,9 @@ namespace SamuraiBeatdown
             string filePath = "/Application/Content/Lang/" + lang + "/Text.xml";
             m_dictionary = new Dictionary<string, string>();
             
-            XDocument XDocumentLoad = XDocument.Load(filePath);
+            XDocument document = XDocument.Load(filePath);
             
-            foreach (XElement line in XDocumentLoad.Descendants("Text"))
+            foreach (XElement line in document.Descendants("Text"))
             {
                 string id = line.Attribute ("id").Value;
                 string text = line.Value; 

@@ -83,7 +83,7 @@ namespace SamuraiBeatdown
 		
 		private void InitializeWidget()
 		{
-			UIColor black_trans = new UIColor (1, 1, 1, 0.5f);
+			UIColor translucentWhite = new UIColor (1, 1, 1, 0.5f);
 			UIColor black =       new UIColor (0, 0, 0, 1);
 			UIColor white =       new UIColor (1, 1, 1, 1);
 			UIColor Red_Back =       new UIColor (59.0f / 255.0f, 0, 0, 1);
@@ -164,7 +164,7 @@ namespace SamuraiBeatdown
 			
 			DeletePanel = new Panel ();
 			disposables.Add(DeletePanel);
-			DeletePanel.BackgroundColor = black_trans;
+			DeletePanel.BackgroundColor = translucentWhite;
 			DeletePanel.SetSize(Game.Instance.ActualScreenSize.X,Game.Instance.ActualScreenSize.Y);
 			ImageBox confirm_panel = GetImageBox("/Application/assets/Confirmation panel.png");
 			confirm_panel.SetPosition(DeletePanel.Width/2f - confirm_panel.Width/2f,DeletePanel.Height/2f - confirm_panel.Height/2f);

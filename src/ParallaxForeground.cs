@@ -45,35 +45,34 @@ namespace SamuraiBeatdown
 		{	
 			Deinit();
 			
-			var textureToXml = new Dictionary<string, string>();
+			var xmlToTexture = new Dictionary<string, string>();
         
 	        // Find the files matching our criteria
 	        DirectoryInfo dir = new DirectoryInfo("/Application/Content/Levels/Level" + levelNo);
 	        foreach (var file in dir.GetFiles("*.xml"))
 	        {
 	            // Filter out doubling up .png and .xml files
-                bool found = XML_FILE_REGEX.IsMatch(file.FullName);
-                if (found)
+                if (XML_FILE_REGEX.IsMatch(file.FullName))
                 {
                     // Check the file has a matching png
                     var pngFile = new FileInfo(file.Directory + "/" + Path.GetFileNameWithoutExtension(file.Name) + ".png");
                     if (pngFile.Exists)
                     {
-                        textureToXml[file.FullName] = pngFile.FullName;
+                        xmlToTexture[file.FullName] = pngFile.FullName;
                     }
                 }
             }
 			
-			List<string> keys = new List<string>(textureToXml.Keys);
+			List<string> keys = new List<string>(xmlToTexture.Keys);
 			keys.Sort();
 			
-			var textureToLayer = new Dictionary<int, Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>>();
-			textureToLayer[0] = new Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>();
-			textureToLayer[0][0] = new Dictionary<SpriteList, List<TextureCoords>>();
+			var allTiles = new Dictionary<int, Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>>();
+			allTiles[0] = new Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>();
+			allTiles[0][0] = new Dictionary<SpriteList, List<TextureCoords>>();
 			
 			foreach (var key in keys)
 			{
-				SpriteList spriteList = new SpriteList(GameScreen.Instance.GetBackgroundTexture(textureToXml[key]));
+				SpriteList spriteList = new SpriteList(GameScreen.Instance.GetBackgroundTexture(xmlToTexture[key]));
 				AddChild(spriteList);
 							
 				foreach (var entry in GameScreen.Instance.GetBackgroundTextureCoords(key).GetAll())
@@ -82,16 +81,16 @@ namespace SamuraiBeatdown
 					{
 						TextureCoords coords = entry.Value;
 						coords.Scale *= Game.Instance.ActualScreenSize.Y / coords.UntrimmedSize.Y;
-						if (!textureToLayer[0][0].ContainsKey(spriteList))
+						if (!allTiles[0][0].ContainsKey(spriteList))
 						{
-							textureToLayer[0][0][spriteList] = new List<TextureCoords>();
+							allTiles[0][0][spriteList] = new List<TextureCoords>();
 						}
-						textureToLayer[0][0][spriteList].Add(coords);
+						allTiles[0][0][spriteList].Add(coords);
 					}
 				}
 			}
 			
-			m_layer.Init(textureToLayer[0]);
+			m_layer.Init(allTiles[0]);
         }
         
         private static Regex XML_FILE_REGEX = new Regex("Backgrounds([0-9]+).xml");

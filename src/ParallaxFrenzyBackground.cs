@@ -43,11 +43,11 @@ namespace SamuraiBeatdown
 		{	
 			Deinit();
 			
-			var textureToLayer = new Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>();
+			var areaTiles = new Dictionary<int, Dictionary<SpriteList, List<TextureCoords>>>();
 			
-			textureToLayer[0] = new Dictionary<SpriteList, List<TextureCoords>>();
+			areaTiles[0] = new Dictionary<SpriteList, List<TextureCoords>>();
 			var list = new SpriteList(GameScreen.Instance.GeneralTexture);
-			textureToLayer[0][list] = new List<TextureCoords>();
+			areaTiles[0][list] = new List<TextureCoords>();
 			AddChild(list);
 				
 			foreach (var entry in GameScreen.Instance.GeneralTextureCoords.GetAll())
@@ -56,11 +56,11 @@ namespace SamuraiBeatdown
 				{
 					TextureCoords coords = entry.Value;
 					coords.Scale *= Game.Instance.ActualScreenSize.Y / coords.UntrimmedSize.Y;
-					textureToLayer[0][list].Add(coords);
+					areaTiles[0][list].Add(coords);
 				}
 			}
 			
-			m_layer.Init(textureToLayer);
+			m_layer.Init(areaTiles);
 			
 			Visible = false;
         }

@@ -65,7 +65,7 @@ namespace SamuraiBeatdown
 		private TextureInfo m_smokeTexture;
 		
 		private TextureInfo[] m_textures;
-		private ImmediateModeQuads<VertexData> m_immquades;
+		private ImmediateModeQuads<VertexData> m_immQuads;
 
 		private Random m_random;
 
@@ -104,7 +104,7 @@ namespace SamuraiBeatdown
 						m_smokeTexture
 					};
 				
-				m_immquades = new ImmediateModeQuads<VertexData>(Director.Instance.GL, MAX_PARTICLES, new VertexFormat[3] { 
+				m_immQuads = new ImmediateModeQuads<VertexData>(Director.Instance.GL, MAX_PARTICLES, new VertexFormat[3] { 
 						VertexFormat.Float2,
 						VertexFormat.Float2,
 						VertexFormat.Float4});
@@ -149,10 +149,10 @@ namespace SamuraiBeatdown
 			
 			m_textures = null;
 			
-			if (m_immquades != null)
+			if (m_immQuads != null)
 			{
-				m_immquades.Dispose();
-				m_immquades = null;
+				m_immQuads.Dispose();
+				m_immQuads = null;
 			}
 			
 			m_random = null;
@@ -165,7 +165,7 @@ namespace SamuraiBeatdown
 		public void Tick(float dt)
 		{
 			//manageParticles
-			float oneOverFilled = m_numActiveParticles/((float)MAX_PARTICLES);
+			float filledFraction = m_numActiveParticles/((float)MAX_PARTICLES);
 
 			for (int i = 0; i < m_numActiveParticles; ++i)
 			{
@@ -175,7 +175,7 @@ namespace SamuraiBeatdown
 				p.velocity += new Vector2(-0.3f, p.gravity * -0.5f);
 				p.velocity *=	p.friction;
 				p.time += dt;
-				p.time += dt*oneOverFilled;
+				p.time += dt*filledFraction;
 
 				
 				float t = p.time/p.lifetime;
@@ -233,7 +233,7 @@ namespace SamuraiBeatdown
 				{
 					Director.Instance.GL.Context.SetTexture(0, texInfo.Texture);
 					
-					m_immquades.ImmBeginQuads((uint) m_numActiveParticles);
+					m_immQuads.ImmBeginQuads((uint) m_numActiveParticles);
 					
 					for (int i = 0; i < m_numActiveParticles; ++i)
 					{
@@ -246,7 +246,7 @@ namespace SamuraiBeatdown
 							Vector2 topleft = new Vector2(0, p.size.Y).Rotate(p.rotation);
 							Vector2 topright = new Vector2(p.size.X, p.size.Y).Rotate(p.rotation);
 							
-							m_immquades.ImmAddQuad(
+							m_immQuads.ImmAddQuad(
 								new VertexData {
 									position = p.position +bottomleft,
 									uv = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math._01,
@@ -270,7 +270,7 @@ namespace SamuraiBeatdown
 						}
 					}
 					
-					m_immquades.ImmEndQuads();
+					m_immQuads.ImmEndQuads();
 					
 				}
 				
@@ -312,7 +312,7 @@ namespace SamuraiBeatdown
 		{
 			for (int i = 0; i < count; ++i)
 			{
-				Particle p = AddUpwardParticle(m_birdsTexture, position, BIRDS_START_COLOUR, 5, FLOOR_HEIGHT);
+				Particle p = AddUpwardParticle(m_birdsTexture, position, BIRDS_START_COLOUR, 5, 30);
 				if(p != null)
 				{
 					p.isColourChanger = true;

@@ -77,12 +77,12 @@ namespace SamuraiBeatdown
 			TapToContinue.Text = Game.StringTable["#taptostart"];
 			TapToContinue.TouchResponse = false;
 
-			var tgd = new TapGestureDetector();
-			tgd.TapDetected += (object e, TapEventArgs t) =>
+			var sceneBackgroundTapDetector = new TapGestureDetector();
+			sceneBackgroundTapDetector.TapDetected += (object sender, TapEventArgs e) =>
 			{
 				tapped();
 			};
-			sceneBackgroundPanel.AddGestureDetector(tgd);
+			sceneBackgroundPanel.AddGestureDetector(sceneBackgroundTapDetector);
 
 			// add children afterwards
 			AddChild(sceneBackgroundPanel);
