@@ -109,7 +109,7 @@ namespace SamuraiBeatdown
             int TitleFontSize = 40;
             int NameFontSize = 30;
             
-            BeatnikLabel = GetLabel((int)LabelFontSize);
+            BeatnikLabel = GetLabel(LabelFontSize);
             BeatnikLabel.Text = "Example Studio";
             BeatnikLabel.TextColor = FontColor;
             
@@ -129,43 +129,43 @@ namespace SamuraiBeatdown
             
             BeatnikNames.TextColor = FontColor;
             
-            MusicLabel = GetLabel((int)TitleFontSize);
+            MusicLabel = GetLabel(TitleFontSize);
             MusicLabel.Text = "Music";
             MusicLabel.TextColor = BeatnikLabel.TextColor;
             
-            MusicNames = GetLabel((int)NameFontSize);
+            MusicNames = GetLabel(NameFontSize);
             MusicNames.Text = "Marcus Veld";
             MusicNames.TextColor = BeatnikNames.TextColor;
 
-            SoundLabel = GetLabel((int)TitleFontSize);
+            SoundLabel = GetLabel(TitleFontSize);
             SoundLabel.Text = "Sound design";
             SoundLabel.TextColor = BeatnikLabel.TextColor;
             
-            SoundNames = GetLabel((int)NameFontSize);
+            SoundNames = GetLabel(NameFontSize);
             SoundNames.Text = "Echo Foundry";
             SoundNames.TextColor = BeatnikNames.TextColor;
             
-            ArtLabel = GetLabel((int)TitleFontSize);
+            ArtLabel = GetLabel(TitleFontSize);
             ArtLabel.Text = "Additional art/animation";
             ArtLabel.TextColor = BeatnikLabel.TextColor;
             
-            ArtNames = GetLabel((int)NameFontSize);
+            ArtNames = GetLabel(NameFontSize);
             ArtNames.Text = "Pixel Forge";
             ArtNames.TextColor = BeatnikNames.TextColor;
             
-            LanguageLabel = GetLabel((int)TitleFontSize);
+            LanguageLabel = GetLabel(TitleFontSize);
             LanguageLabel.Text = "Localisation services";
             LanguageLabel.TextColor = BeatnikLabel.TextColor;
             
-            LanguageNames = GetLabel((int)NameFontSize);
+            LanguageNames = GetLabel(NameFontSize);
             LanguageNames.Text = "Lingua Works";
             LanguageNames.TextColor = BeatnikNames.TextColor;
             
-            SpecialLabel = GetLabel((int)TitleFontSize);
+            SpecialLabel = GetLabel(TitleFontSize);
             SpecialLabel.Text = "With special thanks to";
             SpecialLabel.TextColor = BeatnikLabel.TextColor;
             
-            SpecialNames = GetLabel((int)NameFontSize);
+            SpecialNames = GetLabel(NameFontSize);
             SpecialNames.Text = "Nadia Fox" + "\n" +
                                     "Oscar Reed";
             SpecialNames.TextColor = BeatnikNames.TextColor;

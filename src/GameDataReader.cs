@@ -42,24 +42,24 @@ namespace SamuraiBeatdown
 
 				try
 				{
-					Game.Instance.SoundEffectVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("SoundEffectsVolume").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
-					Game.Instance.MusicVolume = (float) Convert.ToDouble(((XElement)doc.Descendants("MusicVolume").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
+					Game.Instance.SoundEffectVolume = (float) Convert.ToDouble(doc.Descendants("SoundEffectsVolume").FirstOrDefault().Value, CultureInfo.InvariantCulture);
+					Game.Instance.MusicVolume = (float) Convert.ToDouble(doc.Descendants("MusicVolume").FirstOrDefault().Value, CultureInfo.InvariantCulture);
 				}
 				catch(NullReferenceException) {} // In case this is the old version of the save file format
 				
-				Game.Instance.GameData.NumberFrenzies = Convert.ToInt32(((XElement)doc.Descendants("NumFrenzies").FirstOrDefault()).Value);
-				Game.Instance.GameData.TotalTimePlayed = Convert.ToDouble(((XElement)doc.Descendants("TotalPlayTime").FirstOrDefault()).Value, CultureInfo.InvariantCulture);
-				Game.Instance.GameData.NumberEnemiesKilled = Convert.ToInt32(((XElement)doc.Descendants("NumEnemiesKilled").FirstOrDefault()).Value);
-				Game.Instance.GameData.NumberTimesAttacked = Convert.ToInt32(((XElement)doc.Descendants("NumTimesAttacked").FirstOrDefault()).Value);
+				Game.Instance.GameData.NumberFrenzies = Convert.ToInt32(doc.Descendants("NumFrenzies").FirstOrDefault().Value);
+				Game.Instance.GameData.TotalTimePlayed = Convert.ToDouble(doc.Descendants("TotalPlayTime").FirstOrDefault().Value, CultureInfo.InvariantCulture);
+				Game.Instance.GameData.NumberEnemiesKilled = Convert.ToInt32(doc.Descendants("NumEnemiesKilled").FirstOrDefault().Value);
+				Game.Instance.GameData.NumberTimesAttacked = Convert.ToInt32(doc.Descendants("NumTimesAttacked").FirstOrDefault().Value);
 				
-				foreach (XElement e in ((XElement)doc.Descendants("EnemiesKilled").FirstOrDefault()).Descendants())
+				foreach (XElement e in doc.Descendants("EnemiesKilled").FirstOrDefault().Descendants())
 				{
 					Game.Instance.GameData.EnemyTypesKilled[e.Name.ToString()] = Convert.ToInt32(e.Value);
 				}
 
-				foreach (XElement e in ((XElement)doc.Descendants("LevelStats").FirstOrDefault()).Descendants("Level"))
+				foreach (XElement e in doc.Descendants("LevelStats").FirstOrDefault().Descendants("Level"))
 				{
-					int levelNumber = Convert.ToInt32(((XElement)e.Descendants("LevelNumber").FirstOrDefault()).Value);
+					int levelNumber = Convert.ToInt32(e.Descendants("LevelNumber").FirstOrDefault().Value);
 					
 					ReadLevelData(e, levelNumber);
 				}
@@ -70,7 +70,7 @@ namespace SamuraiBeatdown
 		{
 			foreach (XElement e in levelElement.Descendants("Difficulty"))
 			{
-				int difficulty = Convert.ToInt32(((XElement)e.Descendants("DifficultyNumber").FirstOrDefault()).Value);
+				int difficulty = Convert.ToInt32(e.Descendants("DifficultyNumber").FirstOrDefault().Value);
 
 				ReadDifficultyData(e, levelNumber, difficulty);
 			}
@@ -78,7 +78,7 @@ namespace SamuraiBeatdown
 		
 		private static void ReadDifficultyData(XElement levelDifficultyElement, int levelNumber, int difficulty)
 		{
-			Game.Instance.GameData.LevelsData[levelNumber].DifficultiesData[difficulty].HighScore = Convert.ToInt32(((XElement)levelDifficultyElement.Descendants("HighScore").FirstOrDefault()).Value);
+			Game.Instance.GameData.LevelsData[levelNumber].DifficultiesData[difficulty].HighScore = Convert.ToInt32(levelDifficultyElement.Descendants("HighScore").FirstOrDefault().Value);
 			Game.Instance.GameData.LevelsData[levelNumber].DifficultiesData[difficulty].Completed = (levelDifficultyElement.Descendants("Completed").Count() > 0);
 		}
 	}

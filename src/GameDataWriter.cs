@@ -54,8 +54,7 @@ namespace SamuraiBeatdown
 
 		        doc.Save(writer);
 	        }
-			FileInfo t = new FileInfo(saveTempFile);
-			t.CopyTo(saveFile, true);
+			new FileInfo(saveTempFile).CopyTo(saveFile, true);
 		}
 		
 		private static XElement WriteLevelStat(int levelNumber, LevelData levelData)

@@ -29,7 +29,7 @@ namespace SamuraiBeatdown
                 Play();
                 if(bgmPlayer != null)
                 {
-                    bgmPlayer.Volume = Math.Min(bgmPlayer.Volume + 0.0003f,(float)Game.Instance.MusicVolume*0.3f);
+                    bgmPlayer.Volume = Math.Min(bgmPlayer.Volume + 0.0003f,Game.Instance.MusicVolume*0.3f);
                 }
             }
             else
@@ -54,7 +54,7 @@ namespace SamuraiBeatdown
                 }
                 else
                 {
-                    bgmPlayer.Volume = (float)Game.Instance.MusicVolume*0.3f;
+                    bgmPlayer.Volume = Game.Instance.MusicVolume*0.3f;
                 }
             }
             bgmPlayer.Play();

@@ -417,8 +417,7 @@ namespace SamuraiBeatdown
 				{
 					if (m_sliderSelected)
 					{
-						var worldPos = ev.LocalPosition;
-						m_currentPercent = Math.Max(0.0f, Math.Min(1.0f, worldPos.X / Width));
+						m_currentPercent = Math.Max(0.0f, Math.Min(1.0f, ev.LocalPosition.X / Width));
 						UpdatePosition();
 					}
 					break;

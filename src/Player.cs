@@ -439,7 +439,7 @@ namespace SamuraiBeatdown
             Health = MAX_HEALTH;
             m_frenzyAmount = 0;
             InFrenzy = true;
-            m_frenzyTimeRemaining = (float)FRENZY_TIME;
+            m_frenzyTimeRemaining = FRENZY_TIME;
 
             FrameTime = 1.0f / 50.0f;
 

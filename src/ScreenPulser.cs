@@ -128,8 +128,8 @@ namespace SamuraiBeatdown
             // Update the sprites
             for (int i = 0; i < NUM_BLOOD; i++)
             {
-                ((Node)m_leftSplatters[i]).Update(dt);
-                ((Node)m_rightSplatters[i]).Update(dt);
+                m_leftSplatters[i].Update(dt);
+                m_rightSplatters[i].Update(dt);
             }
         }
 

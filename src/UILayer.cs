@@ -346,8 +346,7 @@ namespace SamuraiBeatdown
 			// Utility func: 0 to 1 regular pulsation in time
 
 			float radianVal = 2*3.14f*0.7f*time;
-			float returnVal = 0.5f*(1 + FMath.Sin(radianVal));
-			return returnVal;
+			return 0.5f*(1 + FMath.Sin(radianVal));
 		}
 
 
@@ -389,7 +388,7 @@ namespace SamuraiBeatdown
 			int playerHealth = Player.Instance.Health;
 			if (playerHealth != m_prevHealth)
 			{
-				float t = (float)(playerHealth)/100;
+				float t = (float)(playerHealth)/Player.MAX_HEALTH;
 				Vector4 glowColour = t*(FULL_HEALTH - LOW_HEALTH) + LOW_HEALTH;
 				m_cornerGlow.Color = glowColour;
 				m_prevHealth = playerHealth;
