@@ -96,7 +96,7 @@ namespace SamuraiBeatdown
             IsNewHighScore = false;
             Score = 0;
             LongestCombo = 0;
-            HitCounters = new int[4];
+            HitCounters = new int[(int)PlayerAttackSuccessLevel.MAX_SUCCESS_LEVELS];
             NumberTimesAttacked = 0;
         }
 

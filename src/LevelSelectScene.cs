@@ -99,10 +99,10 @@ namespace SamuraiBeatdown
 			UIColor black = new UIColor(0.000f, 0.000f, 0.000f, 1.0f);
 			UIColor white = new UIColor(1.0f, 1.0f, 1.0f, 1.0f);
 			UIColor grey100 = new UIColor(0.5f, 0.5f, 0.5f, 1.0f);
-			UIColor lightRed = new UIColor(0.23137255f, 0.000f, 0.000f, 1.0f);
+			UIColor sceneBackgroundColor = new UIColor(0.23137255f, 0.000f, 0.000f, 1.0f);
 			UIColor darkRed = new UIColor(0.50980395f, 0.039215688f, 0.000f, 1.0f);
 
-			TextShadowSettings shadow7Black100 = new TextShadowSettings() {
+			TextShadowSettings darkShadow = new TextShadowSettings() {
 				Color = black,
 				HorizontalOffset = 0.0f,
 				VerticalOffset = 2.0f,
@@ -113,7 +113,7 @@ namespace SamuraiBeatdown
 			
 			sceneBackgroundPanel = new Panel();
 			disposables.Add(sceneBackgroundPanel);
-			sceneBackgroundPanel.BackgroundColor = lightRed;
+			sceneBackgroundPanel.BackgroundColor = sceneBackgroundColor;
 			sceneBackgroundPanel.SetSize(Game.Instance.ActualScreenSize.X, Game.Instance.ActualScreenSize.Y);
 			sceneBackgroundPanel.SetPosition(0.0f, 0.0f);
 			
@@ -145,9 +145,9 @@ namespace SamuraiBeatdown
 			MovingBackground3.PivotType = PivotType.MiddleCenter;
 			
 			MovingBackground.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation);
-			MovingBackground1.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 1.570796326794897f);
-			MovingBackground2.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 3.141592653589793f);
-			MovingBackground3.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 4.71238898038469f);
+			MovingBackground1.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.PiOver2);
+			MovingBackground2.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.Pi);
+			MovingBackground3.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.PiOver2*3);
 			
 			MovingBackground.SetPosition(MovingBackgroundPanel.Width / 2.0f, MovingBackgroundPanel.Y + 0.87f * MovingBackgroundPanel.Height);
 			MovingBackground1.SetPosition(MovingBackgroundPanel.Width / 2.0f, MovingBackgroundPanel.Y + 0.87f * MovingBackgroundPanel.Height);
@@ -168,7 +168,7 @@ namespace SamuraiBeatdown
 			
 			DifficultyLabel = GetLabel(40);
 			DifficultyLabel.TextColor = darkRed;
-			DifficultyLabel.TextShadow = shadow7Black100;
+			DifficultyLabel.TextShadow = darkShadow;
 			DifficultyLabel.SetSize(DifficultyBackground.Width, DifficultyBackground.Height);
 			DifficultyLabel.SetPosition(DifficultyBackground.X, DifficultyBackground.Y - 0.11f * DifficultyBackground.Height);
 			
@@ -200,13 +200,13 @@ namespace SamuraiBeatdown
 			Medal3.SetPosition(MedalBox.X + 0.875f * MedalBox.Width - Medal3.Width, Medal1.Y);
 			
 			ScoreNameLabel = GetLabel(25);
-			ScoreNameLabel.TextShadow = shadow7Black100;
+			ScoreNameLabel.TextShadow = darkShadow;
 			ScoreNameLabel.HorizontalAlignment = HorizontalAlignment.Left;
 			ScoreNameLabel.SetSize(MedalBox.Width/3.0f,MedalBox.Height/4.0f);
 			ScoreNameLabel.SetPosition(MedalBox.X + 0.2f*MedalBox.Width, MedalBox.Y + 0.025f*MedalBox.Height);
 			ScoreLabel = GetLabel(ScoreNameLabel.Font);
 			ScoreLabel.TextColor = white;
-			ScoreLabel.TextShadow = shadow7Black100;
+			ScoreLabel.TextShadow = darkShadow;
 			ScoreLabel.Text = Game.Instance.GameData.LevelsData[Game.Instance.CurrentLevel].DifficultiesData[Game.Instance.CurrentDifficulty].HighScore.ToString();
 			ScoreLabel.HorizontalAlignment = HorizontalAlignment.Center;
 			ScoreLabel.SetSize(MedalBox.Width, MedalBox.Height/4.0f);
@@ -311,9 +311,9 @@ namespace SamuraiBeatdown
 			m_rotation += 0.00015f*elapsedTime;		
 			
 			MovingBackground.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation);
-			MovingBackground1.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 1.570796326794897f);
-			MovingBackground2.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 3.141592653589793f);
-			MovingBackground3.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + 4.71238898038469f);
+			MovingBackground1.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.PiOver2);
+			MovingBackground2.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.Pi);
+			MovingBackground3.Transform3D = Matrix4.RotationXyz(0.0f, 0.0f, m_rotation + MathHelper.PiOver2*3);
 			
 			MovingBackground.SetPosition(MovingBackgroundPanel.Width / 2.0f, MovingBackgroundPanel.Y + 0.87f * MovingBackgroundPanel.Height);
 			MovingBackground1.SetPosition(MovingBackgroundPanel.Width / 2.0f, MovingBackgroundPanel.Y + 0.87f * MovingBackgroundPanel.Height);
