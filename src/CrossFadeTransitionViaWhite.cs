@@ -72,10 +72,6 @@ namespace SamuraiBeatdown
 
 			nextSprt.X = UISystem.FramebufferWidth / 2.0f;
 			nextSprt.Y = UISystem.FramebufferHeight / 2.0f;
-
-			nextSprt.Y = UISystem.FramebufferHeight / 2.0f;
-
-			nextSprt.Y = UISystem.FramebufferHeight / 2.0f;
 		}
 
 		private void CleanupNextSprite()
