@@ -153,7 +153,7 @@ namespace SamuraiBeatdown
 					Panels[i].SetSize(PageWidth, Height);
 					Panels[i].SetPosition(PageWidth * i, 0);
 				}
-				ContainerPanelX = PageWidth * CurrentPageIndex;
+				ContainerPanelX = -PageWidth * CurrentPageIndex;
 			}
 		}
 		

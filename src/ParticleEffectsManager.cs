@@ -374,7 +374,7 @@ namespace SamuraiBeatdown
 			var p = m_particles[m_numActiveParticles];
 			
 			p.position = m_random.NextVectorInBounds(position);
-			p.rotation = (((m_random.NextFloat() * (rotationEnd-rotationStart))-rotationStart)/360) * Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.TwicePi;
+			p.rotation = (((m_random.NextFloat() * (rotationEnd-rotationStart))+rotationStart)/360) * Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.TwicePi;
 			p.velocity = new Vector2(0.3f, 1) * m_random.NextVector2() * 10;
 			p.texture = texture;
 			p.friction = Vector2.One;

@@ -371,7 +371,7 @@ namespace SamuraiBeatdown
 
                 // lose a fifth of the max frenzy for missing
                 if (!GotFrenzy && !InFrenzy)
-                    m_frenzyAmount = Math.Max(m_frenzyAmount - MAX_FRENZIES * 0.2f, 1);
+                    m_frenzyAmount = Math.Max(m_frenzyAmount - MAX_FRENZIES * 0.2f, 0);
 
                 PlaySwipeSound();
                 return; // no coins for this attack!

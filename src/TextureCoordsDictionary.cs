@@ -125,6 +125,7 @@ namespace SamuraiBeatdown
 			if (!HasEmpty()) 
 			{
 				Console.Write("Cannot add empty texture coordinates to a texture that doesn't provide an initial empty frame\n");
+				return;
 			}
 			foreach (var name in names)
 			{

@@ -50,6 +50,9 @@ namespace SamuraiBeatdown.Tests
 		public void HitsScoreTheirPointsTimesTheComboDoubledInFrenzy()
 		{
 			Player player = Player.Instance;
+			// A miss takes from the frenzy meter, which stops at empty
+			Hit(10.35);
+			Assert.Equal(0, player.FrenzyPercent);
 			for (int i = 0; i < 14; ++i)
 				Hit(10);
 			Assert.Equal(1400, player.Points);
